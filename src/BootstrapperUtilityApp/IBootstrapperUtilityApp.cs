@@ -1,0 +1,10 @@
+using CommonUtils.OsCommandLine;
+
+namespace BootstrapperUtilityApp
+{
+    public interface IBootstrapperUtilityApp
+    {
+        ReturnCode Init(ICommandLineParser cmdParser);
+        ReturnCode Run();
+    }
+}

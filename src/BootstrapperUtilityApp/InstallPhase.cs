@@ -1,0 +1,9 @@
+namespace BootstrapperUtilityApp
+{
+    public enum InstallPhase
+    {
+        UNKNOWN,
+        PRE_INSTALL,
+        PRE_MODIFY
+    }
+}
