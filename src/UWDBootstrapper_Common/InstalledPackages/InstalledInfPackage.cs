@@ -1,0 +1,6 @@
+namespace UWDBootstrapper_Common.InstalledPackages
+{
+    public class InstalledInfPackage : InstalledPackage
+    {
+    }
+}

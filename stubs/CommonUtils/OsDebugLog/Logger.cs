@@ -1,0 +1,33 @@
+// A small replacement of the maker's CommonUtils library.
+using System;
+using System.IO;
+
+namespace CommonUtils.OsDebugLog
+{
+    public class Logger : ILogger
+    {
+        public static Logger Instance { get; } = new Logger();
+
+        public string LogFilePath { get; set; }
+
+        private Logger()
+        {
+        }
+
+        public void Log(LogLevel level, string message)
+        {
+            var line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + message;
+            Console.WriteLine(line);
+            if (!string.IsNullOrEmpty(LogFilePath))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(LogFilePath)));
+                File.AppendAllText(LogFilePath, line + Environment.NewLine);
+            }
+        }
+
+        public void Log(LogLevel level, Exception exception)
+        {
+            Log(level, exception.ToString());
+        }
+    }
+}
