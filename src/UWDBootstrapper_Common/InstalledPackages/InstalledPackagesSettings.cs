@@ -28,15 +28,13 @@ namespace UWDBootstrapper_Common.InstalledPackages
         public void Load(string path)
         {
             m_xmlDocumentWrapper.Load(path);
-            foreach (XmlElement element in m_xmlDocumentWrapper.SelectNodes($"/{ROOT_ELEMENT}/{INF_PACKAGES_ELEMENT}/{PACKAGE_ELEMENT}"))
+            foreach (var packageId in SelectPackageIds(INF_PACKAGES_ELEMENT))
             {
-                var packageId = element.GetAttribute(PACKAGE_ID_ATTRIBUTE);
                 InstalledINFPackages[packageId] = new InstalledInfPackage { PackageId = packageId };
             }
 
-            foreach (XmlElement element in m_xmlDocumentWrapper.SelectNodes($"/{ROOT_ELEMENT}/{MSI_PACKAGES_ELEMENT}/{PACKAGE_ELEMENT}"))
+            foreach (var packageId in SelectPackageIds(MSI_PACKAGES_ELEMENT))
             {
-                var packageId = element.GetAttribute(PACKAGE_ID_ATTRIBUTE);
                 InstalledMSIPackages[packageId] = new InstalledPackage { PackageId = packageId };
             }
         }
@@ -44,28 +42,31 @@ namespace UWDBootstrapper_Common.InstalledPackages
         public void Save(string path)
         {
             var root = m_xmlDocumentWrapper.CreateElement(ROOT_ELEMENT);
-            var infPackages = root.AppendChild(m_xmlDocumentWrapper.CreateElement(INF_PACKAGES_ELEMENT));
-            foreach (var package in InstalledINFPackages.Values)
-            {
-                infPackages.AppendChild(CreatePackageElement(package));
-            }
-
-            var msiPackages = root.AppendChild(m_xmlDocumentWrapper.CreateElement(MSI_PACKAGES_ELEMENT));
-            foreach (var package in InstalledMSIPackages.Values)
-            {
-                msiPackages.AppendChild(CreatePackageElement(package));
-            }
-
+            root.AppendChild(CreatePackagesElement(INF_PACKAGES_ELEMENT, InstalledINFPackages.Values));
+            root.AppendChild(CreatePackagesElement(MSI_PACKAGES_ELEMENT, InstalledMSIPackages.Values));
             m_xmlDocumentWrapper.RemoveAll();
             m_xmlDocumentWrapper.AppendChild(root);
             m_xmlDocumentWrapper.Save(path);
         }
 
-        private XmlElement CreatePackageElement(InstalledPackage package)
+        private XmlElement CreatePackagesElement(string name, IEnumerable<InstalledPackage> packages)
         {
-            var element = m_xmlDocumentWrapper.CreateElement(PACKAGE_ELEMENT);
-            element.SetAttribute(PACKAGE_ID_ATTRIBUTE, package.PackageId);
-            return element;
+            var packagesElement = m_xmlDocumentWrapper.CreateElement(name);
+            foreach (var package in packages)
+            {
+                var element = m_xmlDocumentWrapper.CreateElement(PACKAGE_ELEMENT);
+                element.SetAttribute(PACKAGE_ID_ATTRIBUTE, package.PackageId);
+                packagesElement.AppendChild(element);
+            }
+            return packagesElement;
+        }
+
+        private IEnumerable<string> SelectPackageIds(string name)
+        {
+            foreach (XmlElement element in m_xmlDocumentWrapper.SelectNodes($"/{ROOT_ELEMENT}/{name}/{PACKAGE_ELEMENT}"))
+            {
+                yield return element.GetAttribute(PACKAGE_ID_ATTRIBUTE);
+            }
         }
     }
 }

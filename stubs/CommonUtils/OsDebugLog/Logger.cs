@@ -8,7 +8,20 @@ namespace CommonUtils.OsDebugLog
     {
         public static Logger Instance { get; } = new Logger();
 
-        public string LogFilePath { get; set; }
+        private string m_logFilePath;
+
+        public string LogFilePath
+        {
+            get { return m_logFilePath; }
+            set
+            {
+                if (!string.IsNullOrEmpty(value))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(value)));
+                }
+                m_logFilePath = value;
+            }
+        }
 
         private Logger()
         {
@@ -20,7 +33,6 @@ namespace CommonUtils.OsDebugLog
             Console.WriteLine(line);
             if (!string.IsNullOrEmpty(LogFilePath))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(LogFilePath)));
                 File.AppendAllText(LogFilePath, line + Environment.NewLine);
             }
         }
