@@ -184,7 +184,8 @@ namespace BootstrapperUtilityApp
 
                 // Parse log path argument
                 cmdParser.GetValue(BootstrapperUtilityAppDefs.CMD_LOG_PATH_ID, out var logPath);
-                if (string.IsNullOrEmpty(logPath))
+                cmdParser.IsSwitchSet(BootstrapperUtilityAppDefs.CMD_HELP_ID, out var haveHelp);
+                if (string.IsNullOrEmpty(logPath) && !haveHelp)
                 {
                     throw new MissingArgumentException("LogPath argument is missing (-l)");
                 }

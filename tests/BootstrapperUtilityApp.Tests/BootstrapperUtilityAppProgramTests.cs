@@ -68,6 +68,9 @@ namespace BootstrapperUtilityApp.Tests
             Assert.Contains("BootstrapperUtilityApp", output);
             Assert.Contains("--preinstall", output);
             Assert.Contains("Path of bundle cache directory", output);
+
+            Assert.Contains("--preinstall", RunMainWithConsole(new[] { "-h" }, out exitCode));
+            Assert.Equal(0, exitCode);
         }
 
         [Fact]
