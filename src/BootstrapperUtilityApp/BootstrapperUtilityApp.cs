@@ -44,17 +44,17 @@ namespace BootstrapperUtilityApp
         public ReturnCode Init(ICommandLineParser cmdParser)
         {
             m_logger.Log(LogLevel.DEBUG, "Init()");
-            var preInstallParsingResult = cmdParser.IsSwitchSet("pre_install", out var isPreInstall);
+            var preInstallParsingResult = cmdParser.IsSwitchSet(BootstrapperUtilityAppDefs.CMD_PRE_INSTALL_ID, out var isPreInstall);
             if (preInstallParsingResult != CommandLineParserReturnCode.SUCCESS && preInstallParsingResult != CommandLineParserReturnCode.ARGUMENT_NOT_FOUND)
             {
-                m_logger.Log(LogLevel.ERROR, $"Failed to get argument \"{"pre_install"}\", error code: {preInstallParsingResult}");
+                m_logger.Log(LogLevel.ERROR, $"Failed to get argument \"{BootstrapperUtilityAppDefs.CMD_PRE_INSTALL_ID}\", error code: {preInstallParsingResult}");
                 return ReturnCode.ERROR;
             }
             
-            var preModifyParsingResult = cmdParser.IsSwitchSet("pre_modify", out var isPreModify);
+            var preModifyParsingResult = cmdParser.IsSwitchSet(BootstrapperUtilityAppDefs.CMD_PRE_MODIFY_ID, out var isPreModify);
             if (preModifyParsingResult != CommandLineParserReturnCode.SUCCESS && preModifyParsingResult != CommandLineParserReturnCode.ARGUMENT_NOT_FOUND)
             {
-                m_logger.Log(LogLevel.ERROR, $"Failed to get argument \"{"pre_modify"}\", error code: {preModifyParsingResult}");
+                m_logger.Log(LogLevel.ERROR, $"Failed to get argument \"{BootstrapperUtilityAppDefs.CMD_PRE_MODIFY_ID}\", error code: {preModifyParsingResult}");
                 return ReturnCode.ERROR;
             }
 

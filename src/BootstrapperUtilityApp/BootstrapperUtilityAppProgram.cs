@@ -47,7 +47,7 @@ namespace BootstrapperUtilityApp
     {
         public static ReturnCode RunBootstrapperUtilityApp(IBootstrapperUtilityApp bootstrapperUtilityApp, ICommandLineParser cmdParser, ILogger logger)
         {
-            cmdParser.IsSwitchSet("help", out var haveHelp);
+            cmdParser.IsSwitchSet(BootstrapperUtilityAppDefs.CMD_HELP_ID, out var haveHelp);
             if (haveHelp)
             {
                 cmdParser.Help();
