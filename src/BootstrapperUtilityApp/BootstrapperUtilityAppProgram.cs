@@ -206,10 +206,10 @@ namespace BootstrapperUtilityApp
             catch (Exception e)
             {
                 Logger.Instance.Log(LogLevel.ERROR, e);
-                return 1;
+                return (int)ReturnCode.ERROR;
             }
 
-            return 0;
+            return (int)ReturnCode.SUCCESS;
         }
     }
 }
