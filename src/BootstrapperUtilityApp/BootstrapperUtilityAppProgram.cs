@@ -196,11 +196,11 @@ namespace BootstrapperUtilityApp
                 var bootstrapperUtilityApp = new BootstrapperUtilityApp(Logger.Instance,
                     new FileSystem(new DirectoryInfoWrapper()),
                     new XmlDocumentWrapperProvider());
-                var runUWDBootstrapperResult = RunBootstrapperUtilityApp(bootstrapperUtilityApp, cmdParser, Logger.Instance);
-                if (runUWDBootstrapperResult != ReturnCode.SUCCESS)
+                var runBootstrapperUtilityAppResult = RunBootstrapperUtilityApp(bootstrapperUtilityApp, cmdParser, Logger.Instance);
+                if (runBootstrapperUtilityAppResult != ReturnCode.SUCCESS)
                 {
                     Logger.Instance.Log(LogLevel.ERROR, "Failed to run BootstrapperUtilityApp");
-                    return (int)runUWDBootstrapperResult;
+                    return (int)runBootstrapperUtilityAppResult;
                 }
             }
             catch (Exception e)
